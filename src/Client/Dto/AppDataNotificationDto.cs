@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+
+namespace Device.UcOne.Client.Dto {
+    /// <summary>
+    /// Maps "ApplicationData" notifications; the process id is read as a 64-bit number.
+    /// </summary>
+    [NotificationClass("ApplicationData")]
+    public class AppDataNotificationDto : NotificationWithParametersDto<AppDataNotificationDto.ParametersDto> {
+        public class ParametersDto {
+            [JsonProperty("process_id")]
+            public long ProcessId { get; set; }
+        }
+    }
+}
