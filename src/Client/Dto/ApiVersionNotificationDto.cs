@@ -1,11 +1,12 @@
 using System;
 using Newtonsoft.Json;
+using Utilities;
 
 namespace Device.UcOne.Client.Dto {
     /// <summary>
     /// The attribute name is matched against incoming notifications to pick this type.
     /// </summary>
-    [NotificationClass("APIVersion")]
+    [NotificationName("APIVersion")]
     public class ApiVersionNotificationDto : NotificationWithParametersDto<ApiVersionNotificationDto.ParametersDto> {
         public class ParametersDto {
             /// <summary>

@@ -1,10 +1,11 @@
 using Newtonsoft.Json;
+using Utilities;
 
 namespace Device.UcOne.Client.Dto {
     /// <summary>
     /// Maps "ApplicationData" notifications; the process id is read as a 64-bit number.
     /// </summary>
-    [NotificationClass("ApplicationData")]
+    [NotificationName("ApplicationData")]
     public class AppDataNotificationDto : NotificationWithParametersDto<AppDataNotificationDto.ParametersDto> {
         public class ParametersDto {
             [JsonProperty("process_id")]

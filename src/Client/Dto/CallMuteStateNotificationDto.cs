@@ -1,8 +1,10 @@
+using Utilities;
+
 namespace Device.UcOne.Client.Dto {
     /// <summary>
     /// Internal type with no extra fields; it only marks which notification arrived.
     /// </summary>
-    [NotificationClass("CallMuteState")]
+    [NotificationName("CallMuteState")]
     class CallMuteStateNotificationDto : NotificationDto {
 
     }
