@@ -23,9 +23,10 @@ namespace Device.UcOne.Extensions {
                 using var ms = new MemoryStream();
                 WebSocketReceiveResult result;
                 do {
-                    var recvTask = ws.ReceiveAsync(buffer, ct);
+                    var recvTask = ws.ReceiveAsync(buffer, CancellationToken.None);
                     // Racing the receive against the cancellation task stops the loop promptly
-                    // even if the receive itself does not react to the token.
+                    // though the receive takes no token: a canceled receive would abort the
+                    // socket that Disconnect still closes.
                     var first = await Task.WhenAny(recvTask, tcs);
                     if (first == tcs)
                         ct.ThrowIfCancellationRequested();
