@@ -490,7 +490,7 @@ namespace Device.UcOne
 
             public override Task SendDigits(Call call, string digits)
             {
-                return Device._channelLocker.ReaderLock(ch => ch.Api(af.ao.aC(), Client.Parameters.BeginAdd(af.ao.ac(), af.ao.aD())), true);
+                return Device._channelLocker.ReaderLock(ch => ch.Api(af.ao.aC(), Client.Parameters.BeginAdd(af.ao.ac(), HttpUtility.UrlEncode(digits))), true);
             }
 
             #endregion Controls

@@ -38,7 +38,6 @@ namespace af
         public static string ab() => "ao.ab.32";
         public static string aC() => "ao.aC.33";
         public static string ac() => "ao.ac.34";
-        public static string aD() => "ao.aD.35";
         public static string ad() => "ao.ad.36";
         public static string aE() => "ao.aE.37";
         public static string ae() => "ao.ae.38";
