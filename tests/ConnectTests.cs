@@ -48,5 +48,19 @@ namespace Device.UcOne.Tests
             Assert.True(device.IsReady);
             await device.Unload(false);
         }
+
+        [Fact]
+        public async Task SignOutClosesTheSessionUntilTheNextKeepAlive()
+        {
+            using var api = new LocalApiServer();
+            var device = await Harness.ReadyDevice();
+
+            await api.Send("{\"notification\":{\"event\":\"SignedOut\"}}");
+            await Harness.Until(() => !device.IsReady && api.OpenChannels == 0);
+            await device.KeepAlive();
+            Assert.True(device.IsReady);
+            Assert.Equal(2, api.Requests.Select(r => r["session_id"]).Distinct().Count());
+            await device.Unload(false);
+        }
     }
 }
