@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using LocalApi;
-using UC.Common.Device;
 using UC.Common.Device.Features;
 using Xunit;
 
@@ -18,17 +17,12 @@ namespace Device.UcOne.Tests
                    "\",\"direction\":\"" + direction + "\",\"state\":\"" + state + "\"}}}";
         }
 
-        private static TelephonyFeature<UcOneDevice> Telephony(UcOneDevice device)
-        {
-            return (TelephonyFeature<UcOneDevice>)device.GetFeature(FeatureType.Telephony);
-        }
-
         [Fact]
         public async Task IncomingCallIsTrackedUntilReleased()
         {
             using var api = new LocalApiServer();
             var device = await Harness.ReadyDevice();
-            var hub = Telephony(device).CallHub;
+            var hub = Harness.Telephony(device).CallHub;
 
             await api.Send(Notification("NewCall", "incoming", af.ao.H()));
             await Harness.Until(() => hub.Calls.Count == 1);
@@ -50,7 +44,7 @@ namespace Device.UcOne.Tests
             using var api = new LocalApiServer();
             var device = await Harness.ReadyDevice();
 
-            var dialing = Telephony(device).MakeCallAsync(new PreparedNumber("+49 30 1234"));
+            var dialing = Harness.Telephony(device).MakeCallAsync(new PreparedNumber("+49 30 1234"));
             await Harness.Until(() => api.Requests.Any(r => r["cmd"] == af.ao.ad()));
             await api.Send(Notification("NewCall", af.ao.g(), af.ao.H()));
             var call = await dialing;
@@ -67,8 +61,8 @@ namespace Device.UcOne.Tests
             using var api = new LocalApiServer();
             var device = await Harness.ReadyDevice();
 
-            await Assert.ThrowsAsync<TimeoutException>(() => Telephony(device).MakeCallAsync(new PreparedNumber("1")));
-            var dialing = Telephony(device).MakeCallAsync(new PreparedNumber("2"));
+            await Assert.ThrowsAsync<TimeoutException>(() => Harness.Telephony(device).MakeCallAsync(new PreparedNumber("1")));
+            var dialing = Harness.Telephony(device).MakeCallAsync(new PreparedNumber("2"));
             await Harness.Until(() => api.Requests.Count(r => r["cmd"] == af.ao.ad()) == 2);
             await api.Send(Notification("NewCall", af.ao.g(), af.ao.H()));
             Assert.Equal(Address, (await dialing).HostId);
@@ -80,7 +74,7 @@ namespace Device.UcOne.Tests
         {
             using var api = new LocalApiServer();
             var device = await Harness.ReadyDevice();
-            var telephony = Telephony(device);
+            var telephony = Harness.Telephony(device);
 
             await telephony.Answer(null);
             await telephony.Hangup(null);

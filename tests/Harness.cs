@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using UC.Common.Device;
+using UC.Common.Device.Features;
 using Xunit;
 
 // The tests share the local API's port.
@@ -16,6 +17,11 @@ namespace Device.UcOne.Tests
             await device.Load(new DeviceLoadInfo { ExternalTel = externalTel });
             await device.KeepAlive();
             return device;
+        }
+
+        public static TelephonyFeature<UcOneDevice> Telephony(UcOneDevice device)
+        {
+            return (TelephonyFeature<UcOneDevice>)device.GetFeature(FeatureType.Telephony);
         }
 
         public static async Task Until(Func<bool> condition)

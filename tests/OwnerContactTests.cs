@@ -1,7 +1,5 @@
 using System.Threading.Tasks;
 using LocalApi;
-using UC.Common.Device;
-using UC.Common.Device.Features;
 using Xunit;
 
 namespace Device.UcOne.Tests
@@ -21,7 +19,7 @@ namespace Device.UcOne.Tests
         {
             using var api = new LocalApiServer();
             var device = await Harness.ReadyDevice("+44 20 7123 4567");
-            var hub = ((TelephonyFeature<UcOneDevice>)device.GetFeature(FeatureType.Telephony)).CallHub;
+            var hub = Harness.Telephony(device).CallHub;
 
             await api.Send(Properties(1, "999"));
             await api.Send("{\"notification\":{\"event\":\"NewCall\",\"parameters\":{\"address\":\"1@host\",\"state\":\"" + af.ao.H() + "\"}}}");

@@ -70,12 +70,9 @@ namespace UC.Common.Device.Features
     {
         public Call(IFeature feature, CallUpdateInfo info)
         {
-            Feature = feature;
             HostId = info.HostId;
             Update(info);
         }
-
-        public IFeature Feature { get; }
 
         public string HostId { get; }
 
