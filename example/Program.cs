@@ -20,14 +20,14 @@ foreach (var profile in await provider.GetDeviceProfiles(new LoginCredentials())
 var device = new UcOneDevice();
 await device.Load(new DeviceLoadInfo { ExternalTel = args.FirstOrDefault() });
 var telephony = (TelephonyFeature<UcOneDevice>)device.GetFeature(FeatureType.Telephony);
-var ready = false;
+string status = null;
 
 void ReportReady()
 {
-    if (device.IsReady != ready)
+    var now = device.IsReady ? "device ready" : $"device not ready ({device.State})";
+    if (now != status)
     {
-        ready = device.IsReady;
-        Console.WriteLine(ready ? "device ready" : $"device not ready ({device.State})");
+        Console.WriteLine(status = now);
     }
 }
 
