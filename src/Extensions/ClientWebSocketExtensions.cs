@@ -31,6 +31,9 @@ namespace Device.UcOne.Extensions {
                     if (first == tcs)
                         ct.ThrowIfCancellationRequested();
                     result = recvTask.Result;
+                    // The app's close frame ends the loop: a closed socket takes no more receives.
+                    if (result.MessageType == WebSocketMessageType.Close)
+                        return;
                     ms.Write(buffer.Array, buffer.Offset, result.Count);
                 } while (!result.EndOfMessage);
                 ms.Seek(0, SeekOrigin.Begin);

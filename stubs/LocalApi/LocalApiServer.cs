@@ -60,6 +60,17 @@ namespace LocalApi
             }
         }
 
+        /// <summary>
+        /// Ends every open channel normally, as the app does when it stops.
+        /// </summary>
+        public async Task Close()
+        {
+            foreach (var ws in _channels.Keys)
+            {
+                await ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
+            }
+        }
+
         private async Task SendTo(WebSocket ws, string message)
         {
             await _sendLock.WaitAsync();
