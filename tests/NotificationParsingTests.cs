@@ -57,5 +57,4 @@ namespace Device.UcOne.Tests
             Assert.Single(messages);
         }
     }
-
 }
