@@ -429,7 +429,7 @@ namespace Device.UcOne
 
             public override Call CreateCall(CallUpdateInfo info)
             {
-                return new global::A.a(this, info);
+                return new UcOneCall(this, info);
             }
 
             #region InnerMakeCall

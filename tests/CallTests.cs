@@ -26,7 +26,7 @@ namespace Device.UcOne.Tests
 
             await api.Send(Notification("NewCall", "incoming", af.ao.H()));
             await Harness.Until(() => hub.Calls.Count == 1);
-            var call = Assert.IsType<A.a>(hub.Calls[0]);
+            var call = Assert.IsType<UcOneCall>(hub.Calls[0]);
             Assert.Equal((Address, CallState.Queued, CallDirection.Inbound, "+4930555"), (call.HostId, call.State, call.Direction, call.Caller.Phone));
 
             await api.Send(Notification("CallState", "incoming", af.ao.i().ToUpperInvariant()));

@@ -1,14 +1,14 @@
 using UC.Common.Device;
 using UC.Common.Device.Features;
 
-namespace A
+namespace Device.UcOne
 {
     /// <summary>
     /// The device's call, created by its telephony feature for each call the call hub tracks.
     /// </summary>
-    public class a : Call
+    public class UcOneCall : Call
     {
-        public a(IFeature feature, CallUpdateInfo info)
+        public UcOneCall(IFeature feature, CallUpdateInfo info)
             : base(feature, info)
         {
         }
