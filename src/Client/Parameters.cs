@@ -9,8 +9,7 @@ namespace Device.UcOne.Client {
         /// "1;2".
         /// </summary>
         public static Parameters BeginAdd(string key, params string[] value){
-            var p = new Parameters();
-            return p.ThenAdd(key, value);
+            return new Parameters().ThenAdd(key, value);
         }
         public Parameters ThenAdd(string key, params string[] value){
             // Add throws on a duplicate key, so each key may be chained only once.

@@ -53,9 +53,7 @@ namespace Device.UcOne.Client {
         public async Task<UcOneChannel> Connect(ConnectInfo info) {
             // Fails with a null reference if the reply has no body that maps to ConnectionResult.
             var result = await _client.PostJsonForResultAs<ConnectionResult>(ConnectUri, info);
-            var ws = new UcOneChannel(this, result.SessionId);
-
-            return ws;
+            return new UcOneChannel(this, result.SessionId);
         }
         #region IDisposable
 

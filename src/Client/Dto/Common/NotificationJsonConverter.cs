@@ -35,12 +35,11 @@ public class NotificationJsonConverter : JsonConverter
     public override object ReadJson(JsonReader reader, Type objectType, object existingValue,
         JsonSerializer serializer)
     {
-        System.Type type;
         // Buffers the whole object so the event name can be read before a type is picked.
         var obj = JObject.Load(reader);
         var eventName = obj.Value<string>(Constants.ApiKeys.EventName);
         // Unknown event names throw instead of falling back to the base NotificationDto.
-        if (NotificationsMap.TryGetValue(eventName, out type)) return obj.ToObject(type);
+        if (NotificationsMap.TryGetValue(eventName, out var type)) return obj.ToObject(type);
         throw new NotSupportedException(eventName);
     }
 
