@@ -133,16 +133,16 @@ namespace Device.UcOne
         {
             // Returning null from the update clears the channel held by the locker, so the next
             // keep-alive opens a fresh one.
-            return _channelLocker.UpdateObject(async Self =>
+            return _channelLocker.UpdateObject(async channel =>
             {
                 try
                 {
-                    await (Self?.Disconnect() ?? Task.CompletedTask);
+                    await (channel?.Disconnect() ?? Task.CompletedTask);
                 }
                 finally
                 {
                     // The parent is disposed even when Disconnect throws.
-                    Self?.Parent.Dispose();
+                    channel?.Parent.Dispose();
                 }
                 return null;
             });

@@ -29,11 +29,11 @@ namespace Device.UcOne.Client {
         /// Type names in the payload are ignored; the registered converter chooses the notification
         /// type.
         /// </summary>
-        private static readonly JsonSerializerSettings _enhancedSet = new JsonSerializerSettings {
+        private static readonly JsonSerializerSettings _serializerSettings = new JsonSerializerSettings {
             TypeNameHandling = TypeNameHandling.None,
         };
         static UcOneChannel() {
-            _enhancedSet.Converters.Add(new NotificationJsonConverter());
+            _serializerSettings.Converters.Add(new NotificationJsonConverter());
         }
         private readonly ClientWebSocket _ws = new ClientWebSocket();
         private RunningTask _rt;
@@ -86,7 +86,7 @@ namespace Device.UcOne.Client {
             if (d.IsNullOrEmpty()) return Task.CompletedTask;
             var e = new ChannelDataEventArgs(d);
             try {
-                e.NotificationPacket = JsonConvert.DeserializeObject<NotificationPacketDto>(d, _enhancedSet);
+                e.NotificationPacket = JsonConvert.DeserializeObject<NotificationPacketDto>(d, _serializerSettings);
                 Data?.Invoke(this, e);
             }
             catch {

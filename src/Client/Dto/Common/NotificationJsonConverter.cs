@@ -15,14 +15,14 @@ public class NotificationJsonConverter : JsonConverter
     /// attribute. Two classes sharing a name make ToDictionary throw and fail type initialisation.
     /// </summary>
     private static readonly Dictionary<string, Type> NotificationsMap = typeof(NotificationPacketDto).Assembly.GetTypes()
-        .Where(a => a.IsSubclassOf(typeof(NotificationDto)))
-        .Select(b => new
+        .Where(type => type.IsSubclassOf(typeof(NotificationDto)))
+        .Select(type => new
         {
-            Type = b, Attribute = b
+            Type = type, Attribute = type
                 .GetCustomAttributes<NotificationNameAttribute>().FirstOrDefault()
         })
-        .Where(a => a.Attribute is not null)
-        .ToDictionary(b => b.Attribute.Name(), b => b.Type);
+        .Where(entry => entry.Attribute is not null)
+        .ToDictionary(entry => entry.Attribute.Name(), entry => entry.Type);
 
     /// <summary>
     /// The converter only reads; serialising any notification throws.
